@@ -1,0 +1,43 @@
+using System.Data.SqlClient;
+
+public sealed partial class DatabaseAccess
+{
+	/// <summary>
+	/// Counts live instances: the constructor increments it and the finalizer decrements it, so it
+	/// only drops after garbage collection, not when an instance goes out of use.
+	/// </summary>
+	public static int ActiveInstances = 0;
+	private static string connectionString = DatabaseAccess.BuildConnectionString();
+
+	private static SqlConnection sharedConnection = new SqlConnection(DatabaseAccess.connectionString);
+
+	public SqlConnection Connection = new SqlConnection(DatabaseAccess.connectionString);
+
+	public SqlCommand ReadCommand = new SqlCommand();
+
+	public SqlCommand WriteCommand = new SqlCommand();
+
+	public SqlDataReader CurrentReader;
+
+	public SqlParameter Parameter = new SqlParameter();
+
+	public SqlDataAdapter Adapter = new SqlDataAdapter();
+
+	public DatabaseAccess()
+	{
+		DatabaseAccess.ActiveInstances++;
+		this.Initialize();
+		// Both commands share one static connection across all instances, so every instance uses
+		// the same connection.
+		this.ReadCommand.Connection = DatabaseAccess.sharedConnection;
+		this.WriteCommand.Connection = DatabaseAccess.sharedConnection;
+		// A timeout of zero lets commands run without any time limit.
+		this.ReadCommand.CommandTimeout = 0;
+		this.WriteCommand.CommandTimeout = 0;
+	}
+
+	~DatabaseAccess()
+	{
+		DatabaseAccess.ActiveInstances--;
+	}
+}
