@@ -1,3 +1,5 @@
+using System.Configuration;
+using System.Data;
 using System.Data.SqlClient;
 
 public sealed partial class DatabaseAccess
@@ -34,6 +36,23 @@ public sealed partial class DatabaseAccess
 		// A timeout of zero lets commands run without any time limit.
 		this.ReadCommand.CommandTimeout = 0;
 		this.WriteCommand.CommandTimeout = 0;
+	}
+
+	/// <summary>
+	/// The server named in the service's settings, database master, Windows login: the service
+	/// runs as LocalSystem.
+	/// </summary>
+	private static string BuildConnectionString()
+	{
+		return "Data Source= " + ConfigurationManager.AppSettings["ServerName"] + " ;Initial Catalog=master;Integrated Security=true;";
+	}
+
+	private void Initialize()
+	{
+		if (DatabaseAccess.sharedConnection.State != ConnectionState.Open)
+		{
+			DatabaseAccess.sharedConnection.Open();
+		}
 	}
 
 	~DatabaseAccess()

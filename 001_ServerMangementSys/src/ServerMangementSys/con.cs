@@ -18,8 +18,8 @@ namespace ServerMangementSys
         private static  string constr = GetConectionString();
 
         /// <summary>
-        /// Takes constr as it is before the constructor body runs, so a server passed to that
-        /// constructor does not affect cn.
+        /// Takes constr as it is before the constructor body runs; a server passed to that
+        /// constructor points cn at that server.
         /// </summary>
         public SqlConnection cn = new SqlConnection(constr);
         private static SqlConnection cnS = new SqlConnection(constr);
@@ -39,8 +39,10 @@ namespace ServerMangementSys
                 // afterwards.
                 constr = (GetConectionString(serverip[0]));
                 closecon();
+                cn = new SqlConnection(constr);
                 cnS = new SqlConnection(constr);
             }
+            cnS.StateChange += cnS_StateChange;
             // Drops only when the finalizer runs, so it counts instances not yet collected.
             connections++;
             opencon();
