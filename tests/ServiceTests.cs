@@ -14,7 +14,7 @@ public class ServiceTests
         return target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);
     }
 
-    internal static object Field(object target, string field)
+    private static object Field(object target, string field)
     {
         return target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
     }
