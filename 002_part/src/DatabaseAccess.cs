@@ -1,6 +1,7 @@
 using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
+using System.Threading;
 
 public sealed partial class DatabaseAccess
 {
@@ -27,7 +28,7 @@ public sealed partial class DatabaseAccess
 
 	public DatabaseAccess()
 	{
-		DatabaseAccess.ActiveInstances++;
+		Interlocked.Increment(ref DatabaseAccess.ActiveInstances);
 		this.Initialize();
 		// Both commands share one static connection across all instances, so every instance uses
 		// the same connection.
@@ -57,6 +58,6 @@ public sealed partial class DatabaseAccess
 
 	~DatabaseAccess()
 	{
-		DatabaseAccess.ActiveInstances--;
+		Interlocked.Decrement(ref DatabaseAccess.ActiveInstances);
 	}
 }

@@ -36,15 +36,17 @@ namespace ServerMangementSys
             if (serverip.Length != 0)
             {
                 // A given server replaces the shared string and cnS for every instance created
-                // afterwards.
+                // afterwards; the old cnS is closed once replaced, so its handlers reopen the new one.
                 constr = (GetConectionString(serverip[0]));
                 closecon();
                 cn = new SqlConnection(constr);
+                SqlConnection oldcnS = cnS;
                 cnS = new SqlConnection(constr);
+                oldcnS.Close();
             }
             cnS.StateChange += cnS_StateChange;
             // Drops only when the finalizer runs, so it counts instances not yet collected.
-            connections++;
+            System.Threading.Interlocked.Increment(ref connections);
             opencon();
             // Both commands use the shared cnS, not this instance's cn.
             cmd1.Connection = cnS;
@@ -62,7 +64,7 @@ namespace ServerMangementSys
         }
 
         ~con() {
-            connections--;
+            System.Threading.Interlocked.Decrement(ref connections);
 
         
         }
