@@ -15,7 +15,7 @@ namespace ServerMangementSys
         /// Static fields initialize in order, so constr is still null here and a fresh string is
         /// built before cnS reads it.
         /// </summary>
-        private static  string constr = GetConectionString();
+        private static  string constr = GetConnectionString();
 
         /// <summary>
         /// Takes constr as it is before the constructor body runs; a server passed to that
@@ -37,7 +37,7 @@ namespace ServerMangementSys
             {
                 // A given server replaces the shared string and cnS for every instance created
                 // afterwards; the old cnS is closed once replaced, so its handlers reopen the new one.
-                constr = (GetConectionString(serverip[0]));
+                constr = GetConnectionString(serverip[0]);
                 closecon();
                 cn = new SqlConnection(constr);
                 SqlConnection oldcnS = cnS;
@@ -69,7 +69,7 @@ namespace ServerMangementSys
         
         }
 
-         private static string GetConectionString(params string[]serverip)
+         private static string GetConnectionString(params string[]serverip)
          {
              // Returns the cached string only when no server is given.
              if (constr != null && serverip.Length == 0) { return constr; }
@@ -77,15 +77,10 @@ namespace ServerMangementSys
              string Database = "master";
              string sqluser = "YOUR_SQL_USER";
              string sqlpasswd = "YOUR_SQL_PASSWORD";
-             string Connection_lifetime = "";
 
-             try
-             {
-             }
-             catch { }
-             MainForm PC = new MainForm();
-             Server = PC.ServerName;
-             PC.Dispose();
+             MainForm form = new MainForm();
+             Server = form.ServerName;
+             form.Dispose();
 
              string security = "";
 
@@ -105,10 +100,8 @@ namespace ServerMangementSys
               if(serverip.Length!=0)Server=serverip[0];
              con.serverip=Server;
 
-             string conC = "Data Source= " + Server + " ;Initial Catalog=" + Database + ";"
+             return "Data Source= " + Server + " ;Initial Catalog=" + Database + ";"
                                  + security;
-
-             return conC;
         }
 
         public void closecon()
